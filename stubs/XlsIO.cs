@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
 using NPOI.SS.UserModel;
@@ -237,11 +238,7 @@ namespace Syncfusion.XlsIO
     {
         public IHyperLink Add(CellRange range)
         {
-            foreach (ICell cell in range.Cells())
-            {
-                return new HyperLink(cell);
-            }
-            return null;
+            return new HyperLink(range.Cells().First());
         }
     }
 
