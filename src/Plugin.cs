@@ -280,26 +280,11 @@ namespace Com.CalvaZa.RemotePayment.ManualExportPlugin
 
                                 }
 
-                                // lineNum is raised before the state update, so the final count
+                                // lineNum is raised for each written commission, so the final count
                                 // shown in the message is the number of exported commissions.
                                 lineNum++;
-                                //Mark as completed paid in excel
-                                DataRow cur_row = host.GetOriginalRowById((int)dv["COMSTATUSID"]);
-                                if (cur_row != null)
-                                {
-                                    // The cast to byte assumes the column holds a byte; any other
-                                    // stored type throws InvalidCastException.
-                                    byte curState = (byte)cur_row["commissionPayStateID"];
-                                    if (curState == 1)
-                                    {
-                                        cur_row["commissionPayStateID"] = 6;
-                                        cur_row["stateChangeReasonID"] = 7;
-                                    } 
-                                }
 
                             }
-                            //update all commissions with new state
-                            host.TransmitUpdates(true);
                             workSheet.AutofitColumn(1);		    workSheet.AutofitColumn(2);
                             workSheet.AutofitColumn(3);		    workSheet.AutofitColumn(4);
                             workSheet.AutofitColumn(5);		    workSheet.AutofitColumn(6);
@@ -331,6 +316,26 @@ namespace Com.CalvaZa.RemotePayment.ManualExportPlugin
                             // workbook it sees as unsaved.
                             excelEngine.ThrowNotSavedOnDestroy = false;
                             excelEngine.Dispose();
+                            // The checks are marked and sent only once the file is saved, so a failed save
+                            // leaves them unpaid.
+                            foreach (DataRowView dv in ds.Tables[0].DefaultView)
+                            {
+                                //Mark as completed paid in excel
+                                DataRow cur_row = host.GetOriginalRowById((int)dv["COMSTATUSID"]);
+                                if (cur_row != null)
+                                {
+                                    // The cast to byte assumes the column holds a byte; any other
+                                    // stored type throws InvalidCastException.
+                                    byte curState = (byte)cur_row["commissionPayStateID"];
+                                    if (curState == 1)
+                                    {
+                                        cur_row["commissionPayStateID"] = 6;
+                                        cur_row["stateChangeReasonID"] = 7;
+                                    } 
+                                }
+                            }
+                            //update all commissions with new state
+                            host.TransmitUpdates(true);
                             host.ShowInfoMessage("Successfully created an Excel file with " + lineNum.ToString() + " records.", "Export completed");
                             host.LogInfo("Successfully created Excel file - " + expForm.FileName, null);
                            

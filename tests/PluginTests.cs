@@ -129,6 +129,11 @@ namespace Com.CalvaZa.RemotePayment.ManualExportPlugin.Tests
         [Fact]
         public void ManualExport_writes_linked_sheets_and_completes_the_unpaid_checks()
         {
+            // A save that fails leaves the checks unpaid and transmits nothing.
+            Assert.ThrowsAny<IOException>(delegate { Export(Path.Combine(file, "x.xls"), true, true); });
+            Assert.Equal("1/", host.State(101));
+            Assert.False(host.Transmitted);
+
             Assert.False(Export(file, true, true));
 
             HSSFWorkbook book = new HSSFWorkbook(File.OpenRead(file));
