@@ -140,7 +140,6 @@ namespace Com.CalvaZa.RemotePayment.ManualExportPlugin
 
                     if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                     {
-                        int cp = host.GetSelectedWeek();
                         //check if  we have to show only unpaid commissions
                         if (expForm.ExportUnpaidOnly){
                             // Only the default view is filtered; the loop walks that view, while
@@ -246,8 +245,7 @@ namespace Com.CalvaZa.RemotePayment.ManualExportPlugin
                                         details.Range[detLineNum + 2, 3].Text = details_rows[i]["lineDesc"].ToString();
                                         details.Range[detLineNum + 2, 4].Value2 = details_rows[i]["lineAmount"];
                                         details.Range[detLineNum + 2, 4].NumberFormat = "$#,##0.00;[Red]($#,##0.00)";
-                                        IHyperLink hl1 = null;
-                                        hl1 = details.HyperLinks.Add(details.Range["A" + (detLineNum + 2).ToString()]);
+                                        IHyperLink hl1 = details.HyperLinks.Add(details.Range["A" + (detLineNum + 2).ToString()]);
                                         hl1.Type = ExcelHyperLinkType.Workbook;
                                         // Points back to the commission row on the Commissions
                                         // sheet across columns A..AF, the 32 exported columns.
@@ -263,8 +261,7 @@ namespace Com.CalvaZa.RemotePayment.ManualExportPlugin
                                     // check's detail block from the next check's block.
                                     details.Range["A" + (detLineNum + 1).ToString() + ":D" + (detLineNum + 1).ToString()].CellStyle.Borders[ExcelBordersIndex.EdgeBottom].LineStyle = ExcelLineStyle.Medium_dashed;
                                     details.Range["A" + (detLineNum + 1).ToString() + ":D" + (detLineNum + 1).ToString()].CellStyle.Borders[ExcelBordersIndex.EdgeBottom].Color = ExcelKnownColors.Sky_blue;
-                                    IHyperLink hl = null;
-                                    hl = workSheet.HyperLinks.Add(workSheet.Range["A" + (lineNum + 2).ToString()]);
+                                    IHyperLink hl = workSheet.HyperLinks.Add(workSheet.Range["A" + (lineNum + 2).ToString()]);
                                     hl.Type = ExcelHyperLinkType.Workbook;
                                     // Each check's detail rows sit in a contiguous block ending at
                                     // row detLineNum + 1; with 3 details ending at row 7
